@@ -145,7 +145,7 @@ namespace PhotoSyncShellExtension
                     // CreateNew fails when the name already exists, so an existing file is never
                     // overwritten; the empty stream only reserves the name, and the content is
                     // written afterwards.
-                    using (var stream = new FileStream(filePath, FileMode.CreateNew, FileAccess.Write, FileShare.Read))
+                    using (new FileStream(filePath, FileMode.CreateNew, FileAccess.Write, FileShare.Read))
                     {
                     }
 
